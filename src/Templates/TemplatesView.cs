@@ -410,12 +410,13 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 
 				this._selectedTpl.Commands.Add(newRow.Command);
 
+				newRow.OnValueChanged += this.TplRow_OnValueChanged;
+				newRow.OnSelectionChanged += this.TplRow_OnSelectionChanged;
 				newRow.ContextMenuStrip = this.TplContextMenuStrip;
 				this.TplContent.Controls.Add(newRow);
 
 				// Continues from the last row's _YPos, which appendTplRow and this method both
-				// keep as the top of the last row. The new row is not wired to the value and
-				// selection events, unlike rows made by appendTplRow.
+				// keep as the top of the last row.
 				this._YPos += newRow.Height;
 				newRow.Location = new Point(0, this._YPos + this.TplContent.AutoScrollPosition.Y);
 

@@ -304,7 +304,8 @@ namespace BRATAZO.Dalie64PlugIn.Templates
             _RowIndex = TheRowIndex;
 
             string sDescription, sText;
-            foreach (TplFunc func in Enum.GetValues(typeof(TplFunc)))
+            // Distinct, because an alias such as FadeInRed would list its value a second time.
+            foreach (TplFunc func in Enum.GetValues(typeof(TplFunc)).Cast<TplFunc>().Distinct())
             {
                 if (func != 0)
                 {

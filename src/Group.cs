@@ -1,0 +1,52 @@
+namespace BRATAZO.Dalie64PlugIn
+{
+    /// <summary>
+    /// One of the 16 DALI groups of the gateway.
+    /// </summary>
+    public class Group : ControllerItem
+    {
+        /// <summary>
+        /// Group index of an ECG that belongs to no group.
+        /// </summary>
+        public const int GROUP_UNASSIGNED = -1;
+
+        private ETSParameter _etsParameter;
+
+        public Group(int index) : base(index)
+        {
+        }
+
+        /// <summary>
+        /// The host parameter of this group; while it is bound, the group takes its name.
+        /// </summary>
+        public ETSParameter ETSParameter
+        {
+            get { return _etsParameter; }
+            set { _etsParameter = value; OnNotifyPropertyChanged("Name"); }
+        }
+
+        public override string Name
+        {
+            get
+            {
+                if (_etsParameter != null) return _etsParameter.Name;
+                if (string.IsNullOrEmpty(base.Name))
+                    return string.Format("{0} {1}", Bratazo.LocalizedText.Get("GROUP", "Group"), Number);
+                return base.Name;
+            }
+        }
+
+        public void AddECG(ECG ecg)
+        {
+            ecg.Group = this;
+        }
+
+        public void RemoveECG(ECG ecg)
+        {
+            if (ecg.Group == this)
+            {
+                ecg.Group = null;
+            }
+        }
+    }
+}
