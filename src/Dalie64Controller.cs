@@ -1758,10 +1758,7 @@ namespace BRATAZO.Dalie64PlugIn
                     if (step.Item != null)
                     {
                         // Index
-                        if (i <= efxStepIndex)
-                            bytesEFX_Step[efxStepIndex] = (byte)i;
-                        else
-                            bytesEFX_Step[efxStepIndex] = 0xff;
+                        bytesEFX_Step[efxStepIndex] = (byte)i;
                         // Item
                         if (step.Item is EffectDelay)
                         {

@@ -1,4 +1,3 @@
-using System.Linq;
 using System.Windows.Forms;
 
 using BRATAZO.Dalie64PlugIn;
@@ -57,7 +56,7 @@ namespace Dalie64PlugIn.Tests
                 string title = null, version = null;
                 using (new ModalHandler(about => { title = about.Text; version = TestSupport.Find<Label>(about, "labelVersion").Text; about.Close(); }))
                 {
-                    dialog.Controls.OfType<ToolStrip>().First(strip => !(strip is StatusStrip)).Items.Cast<ToolStripItem>().Single(item => item.Text == "About").PerformClick();
+                    TestSupport.ClickTool(dialog, "About");
                 }
                 Assert.Equal("DALI gateway IP", title);
                 Assert.Equal("Version: 1.0.0.0", version);

@@ -59,6 +59,25 @@ namespace Dalie64PlugIn.Tests
         }
 
         /// <summary>
+        /// Switches the address bar on, so the plug-in uses the address in the device's
+        /// parameters.
+        /// </summary>
+        public static void SwitchAddressOn(MainDialog dialog)
+        {
+            All<CheckBox>(ToolBar(dialog)).Single().Checked = true;
+        }
+
+        public static void ClickTool(MainDialog dialog, string text)
+        {
+            ToolBar(dialog).Items.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
+        }
+
+        private static ToolStrip ToolBar(MainDialog dialog)
+        {
+            return dialog.Controls.OfType<ToolStrip>().Single(strip => !(strip is StatusStrip));
+        }
+
+        /// <summary>
         /// Opens the control's context menu with the message a right click sends, and clicks an
         /// item of it.
         /// </summary>
@@ -74,9 +93,35 @@ namespace Dalie64PlugIn.Tests
     }
 
     /// <summary>
+    /// The gateway stand-in on a free loopback port, started from a copy of its state file,
+    /// and a device whose address parameters point at it.
+    /// </summary>
+    internal sealed class TestGateway : IDisposable
+    {
+        private readonly string _stateFile = Path.GetTempFileName();
+        public readonly Gateway.GatewayServer Server;
+        public readonly Device Device = TestSupport.LoadDevice();
+
+        public TestGateway(bool templates = true)
+        {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "state.xml"), _stateFile, true);
+            Server = new Gateway.GatewayServer(_stateFile, templates, TextWriter.Null);
+            TestSupport.Parameter(Device, "CurrentIP").Value = "127.0.0.1";
+            TestSupport.Parameter(Device, "CurrentPort").Value = Server.Start(0).ToString();
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            File.Delete(_stateFile);
+        }
+    }
+
+    /// <summary>
     /// Answers the modal windows that a call opens: the topmost one is handed to the handler
     /// while the call waits in its modal loop, once a turn of that loop has passed since it
-    /// appeared (so it has been shown); the handler closes it. Titles keeps every title. While
+    /// appeared (so it has been shown); the handler closes it. Windows already open when it is
+    /// made are not its own. Titles keeps every title. While
     /// the handler runs, windows it opens are left to another ModalHandler. A failure in the
     /// handler closes the window and is thrown again on Dispose.
     /// </summary>
@@ -94,9 +139,10 @@ namespace Dalie64PlugIn.Tests
 
         public ModalHandler(Action<Form> handler)
         {
+            HashSet<Form> before = new HashSet<Form>(Application.OpenForms.Cast<Form>());
             _timer.Tick += delegate
             {
-                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
+                Form top = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal && !before.Contains(f));
                 if (_busy || top == null || top.Disposing || _seen.Add(top))
                 {
                     return;

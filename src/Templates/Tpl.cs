@@ -112,8 +112,8 @@ namespace BRATAZO.Dalie64PlugIn.Templates
         }
 
         /// <summary>
-        /// One line per command, in the columns TplCmd.InitWithCsv reads: number, function,
-        /// four value columns, fade time id, hour, minute and weekdays.
+        /// One line per command, in the columns TplCmd.InitWithCsv reads: number, function
+        /// number, four value columns, fade time id, hour, minute and weekdays.
         /// </summary>
         public void ToCsv(TextWriter writer)
         {
@@ -124,7 +124,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
                 Array.Resize(ref value, 4);
                 byte fadeTime = cmd.CmdFunc < TplFunc.ColourTemp ? (byte)cmd.CmdFadeTime.VFadeTime : (byte)cmd.CmdFadeTime.CFadeTime;
                 writer.WriteLine(string.Join(";", new string[] {
-                    (number++).ToString(), cmd.CmdFunc.ToString(), value[0], value[1], value[2], value[3],
+                    (number++).ToString(), ((int)cmd.CmdFunc).ToString(), value[0], value[1], value[2], value[3],
                     fadeTime.ToString(), cmd.CmdHour.ToString("00"), cmd.CmdMinute.ToString("00"), cmd.getWeekdaysString() }));
             }
         }
