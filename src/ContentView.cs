@@ -56,6 +56,31 @@ namespace BRATAZO.Dalie64PlugIn
             MessageBox.Show(this, text, title);
         }
 
+        /// <summary>
+        /// Runs a transfer through a connection to the address set in the address bar; a
+        /// failure is shown as sync error.
+        /// </summary>
+        public void TransferWithDevice(Action<IPDeviceConnection> transfer)
+        {
+            Dalie64Controller controller = Dalie64Controller.Instance;
+            using (new WaitCursor())
+            {
+                try
+                {
+                    using (IPDeviceConnection connection = new IPDeviceConnection(controller.IPEnabled ? controller.IP : null, controller.Port, Handle, Device))
+                    {
+                        transfer(connection);
+                    }
+                }
+                catch (Exception e)
+                {
+                    Trace.WriteLine("TransferWithDevice", e);
+                    ShowMessageBox(Bratazo.LocalizedText.Get("MSGBOX_TITLE_SYNCERROR", "Sync Error"), Bratazo.LocalizedText.Get("MSGBOX_TEXT_SYNCERROR", "check phy. address") + Environment.NewLine + e.Message);
+                }
+                ResetProgressIndicator();
+            }
+        }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

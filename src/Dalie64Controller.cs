@@ -2010,9 +2010,9 @@ namespace BRATAZO.Dalie64PlugIn
         {
             if (null == ecg) return;
             int groupIndex = ecg.GroupIndex;
-            // Group indices from 0 up to and including MAX_GROUPCOUNT attach the ECG. Anything
-            // else detaches it from its current group.
-            if (groupIndex >= 0 && groupIndex <= MAX_GROUPCOUNT)
+            // Group indices from 0 up to, but not including, MAX_GROUPCOUNT attach the ECG.
+            // Anything else, such as 16 for no group, detaches it from its current group.
+            if (groupIndex >= 0 && groupIndex < MAX_GROUPCOUNT)
             {
                 // Only objects of exactly type ETSECG are added through the group. Subclasses only
                 // get their Group reference set.

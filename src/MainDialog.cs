@@ -82,6 +82,7 @@ namespace BRATAZO.Dalie64PlugIn
             }
             // The views are made from the model just loaded.
             AddView(new Templates.TemplatesView(), Bratazo.LocalizedText.Get("MENU_VIEW_TEMPLATES", "Colour Control"));
+            AddView(new Comissioning.CommissioningView(), Bratazo.LocalizedText.Get("MENU_VIEW_COMMISSIONING", "Commissioning"));
 
             _address.IPEnabled = controller.IPEnabled;
             _address.IPAddress = controller.IP;
@@ -136,30 +137,14 @@ namespace BRATAZO.Dalie64PlugIn
         }
 
         /// <summary>
-        /// Runs a transfer through a connection to the address set in the address bar; the
-        /// current view lets go of the model before and shows it again after. A failure is
-        /// shown as sync error.
+        /// The current view lets go of the model before the transfer and shows it again after.
         /// </summary>
         private void TransferWithDevice(Action<DeviceConnection> transfer)
         {
-            Dalie64Controller controller = Dalie64Controller.Instance;
-            CurrentView.ViewDidDisappear();
-            using (new WaitCursor())
-            {
-                try
-                {
-                    using (IPDeviceConnection connection = new IPDeviceConnection(controller.IPEnabled ? controller.IP : null, controller.Port, Handle, _device))
-                    {
-                        transfer(connection);
-                    }
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show(this, Bratazo.LocalizedText.Get("MSGBOX_TEXT_SYNCERROR", "check phy. address") + Environment.NewLine + ex.Message, Bratazo.LocalizedText.Get("MSGBOX_TITLE_SYNCERROR", "Sync Error"));
-                }
-                ResetProgressIndicator();
-            }
-            CurrentView.ViewDidAppear();
+            ContentView view = CurrentView;
+            view.ViewDidDisappear();
+            view.TransferWithDevice(transfer);
+            view.ViewDidAppear();
         }
 
         private void AboutButton_Click(object sender, EventArgs e)

@@ -67,14 +67,28 @@ namespace Dalie64PlugIn.Tests
             All<CheckBox>(ToolBar(dialog)).Single().Checked = true;
         }
 
-        public static void ClickTool(MainDialog dialog, string text)
+        /// <summary>
+        /// Clicks a button of the toolbar that the window or view holds.
+        /// </summary>
+        public static void ClickTool(Control owner, string text)
         {
-            ToolBar(dialog).Items.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
+            ToolBar(owner).Items.Cast<ToolStripItem>().Single(item => item.Text == text).PerformClick();
         }
 
-        private static ToolStrip ToolBar(MainDialog dialog)
+        private static ToolStrip ToolBar(Control owner)
         {
-            return dialog.Controls.OfType<ToolStrip>().Single(strip => !(strip is StatusStrip));
+            return owner.Controls.OfType<ToolStrip>().Single(strip => !(strip is StatusStrip));
+        }
+
+        /// <summary>
+        /// Selects the tab of the main window that holds the view, as a click on it does.
+        /// </summary>
+        public static T ShowView<T>(MainDialog dialog) where T : ContentView
+        {
+            TabControl tabs = All<TabControl>(dialog).Single();
+            T view = All<T>(dialog).Single();
+            tabs.SelectedTab = (TabPage)view.Parent;
+            return view;
         }
 
         /// <summary>
