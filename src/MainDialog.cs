@@ -83,6 +83,7 @@ namespace BRATAZO.Dalie64PlugIn
             // The views are made from the model just loaded.
             AddView(new Templates.TemplatesView(), Bratazo.LocalizedText.Get("MENU_VIEW_TEMPLATES", "Colour Control"));
             AddView(new Comissioning.CommissioningView(), Bratazo.LocalizedText.Get("MENU_VIEW_COMMISSIONING", "Commissioning"));
+            AddView(new Scenes.ScenesView(), Bratazo.LocalizedText.Get("MENU_VIEW_SCENES", "Scenes"));
 
             _address.IPEnabled = controller.IPEnabled;
             _address.IPAddress = controller.IP;

@@ -18,7 +18,7 @@ namespace Dalie64PlugIn.Tests
                 TestSupport.OpenPlugIn(gateway.Device, dialog =>
                 {
                     Dalie64Controller c = Dalie64Controller.Instance;
-                    TestSupport.SwitchAddressOn(dialog);
+                    TestSupport.SwitchAddress(dialog);
                     CommissioningView view = TestSupport.ShowView<CommissioningView>(dialog);
                     c.Groups[5].AddECG(c.ECGs[0]);
 
@@ -42,7 +42,7 @@ namespace Dalie64PlugIn.Tests
             {
                 TestSupport.OpenPlugIn(gateway.Device, dialog =>
                 {
-                    TestSupport.SwitchAddressOn(dialog);
+                    TestSupport.SwitchAddress(dialog);
                     CommissioningView view = TestSupport.ShowView<CommissioningView>(dialog);
                     DataGridView grid = TestSupport.All<DataGridView>(view).Single();
                     grid.Rows[1].Cells[2].Value = "Corridor";
@@ -68,7 +68,7 @@ namespace Dalie64PlugIn.Tests
                 TestSupport.OpenPlugIn(gateway.Device, dialog =>
                 {
                     Dalie64Controller c = Dalie64Controller.Instance;
-                    TestSupport.SwitchAddressOn(dialog);
+                    TestSupport.SwitchAddress(dialog);
                     CommissioningView view = TestSupport.ShowView<CommissioningView>(dialog);
                     using (ModalHandler questions = new ModalHandler(box => TestSupport.All<Button>(box).Single(button => button.Text == "Yes").PerformClick()))
                     {

@@ -60,11 +60,11 @@ namespace Dalie64PlugIn.Tests
 
         /// <summary>
         /// Switches the address bar on, so the plug-in uses the address in the device's
-        /// parameters.
+        /// parameters, or off.
         /// </summary>
-        public static void SwitchAddressOn(MainDialog dialog)
+        public static void SwitchAddress(MainDialog dialog, bool on = true)
         {
-            All<CheckBox>(ToolBar(dialog)).Single().Checked = true;
+            All<CheckBox>(ToolBar(dialog)).Single().Checked = on;
         }
 
         /// <summary>
