@@ -54,6 +54,14 @@ namespace BRATAZO.Dalie64PlugIn
             set { _devDescription = value; OnNotifyPropertyChanged("DevDescription"); }
         }
 
+        /// <summary>
+        /// The name, or the label and the number while there is none, such as "Group 3".
+        /// </summary>
+        protected string NameOr(string label)
+        {
+            return string.IsNullOrEmpty(_name) ? string.Format("{0} {1}", label, Number) : _name;
+        }
+
         protected void OnNotifyPropertyChanged(string name)
         {
             if (PropertyChanged != null)

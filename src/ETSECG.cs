@@ -29,13 +29,7 @@ namespace BRATAZO.Dalie64PlugIn
 
         public override string Name
         {
-            get
-            {
-                if (_etsParameter != null) return _etsParameter.Name;
-                if (string.IsNullOrEmpty(base.Name))
-                    return string.Format("{0} {1}", Bratazo.LocalizedText.Get("ECG"), Number);
-                return base.Name;
-            }
+            get { return _etsParameter != null ? _etsParameter.Name : NameOr(Bratazo.LocalizedText.Get("ECG")); }
         }
 
         public DeviceECG DeviceECG
