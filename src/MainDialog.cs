@@ -28,7 +28,7 @@ namespace BRATAZO.Dalie64PlugIn
         public MainDialog()
         {
             Text = Bratazo.LocalizedText.Get("PLUGIN_TITLE", "DALI gateway IP");
-            ClientSize = new Size(1024, 560);
+            ClientSize = new Size(1100, 600);
             StartPosition = FormStartPosition.CenterParent;
 
             _address.AutoSize = false;
