@@ -103,6 +103,10 @@ namespace Gateway
             {
                 // Stopped.
             }
+            catch (ObjectDisposedException)
+            {
+                // Stopped before the next accept began.
+            }
         }
 
         /// <summary>
