@@ -1380,7 +1380,7 @@ namespace BRATAZO.Dalie64PlugIn
                     byte FunctionCall = bytesColourC_Event[i + 1];
 
                     //nichts gesetzt = Dann sind wir fertig, da nicht sortiert!
-                    if (ChannelOrTplIndex > Dalie64Controller.MAX_TEMPLATES || FunctionCall == 0 || FunctionCall > 6)
+                    if (ChannelOrTplIndex >= Dalie64Controller.MAX_TEMPLATES || FunctionCall == 0 || FunctionCall > 6)
                         break;
 
                     Templates.TplCmd tplCmd = new Templates.TplCmd(ChannelOrTplIndex, (Templates.TplFunc)FunctionCall);
@@ -1752,7 +1752,7 @@ namespace BRATAZO.Dalie64PlugIn
                 bytesEFX_Mode[i] = efx.Mode;
                 foreach (EffectStep step in efx.Steps)
                 {
-                    if (efxStepIndex >= Dalie64Controller.MAX_EFXSTEPCOUNT)
+                    if (efxStepIndex >= Dalie64Controller.MAX_EFXSTEPCOUNT * 4)
                         break;
                     // Steps without an item are not written and take no slot.
                     if (step.Item != null)

@@ -118,7 +118,7 @@ namespace BRATAZO.Dalie64PlugIn
        public bool IsEmergencyLamp 
        { 
            get { return Type == (int)DeviceTypeEnum.EmergencyLamp; }
-           set { Type = (int)DeviceTypeEnum.EmergencyLamp;} 
+           set { if (value) Type = (int)DeviceTypeEnum.EmergencyLamp; else if (IsEmergencyLamp) Type = (int)DeviceTypeEnum.NoType; } 
        }
        public bool IsColorLed
        {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -39,9 +40,11 @@ namespace Dalie64PlugIn.Tests
                 Assert.Equal(new byte[] { 20, 8, 20 }, tpl.Commands.Select(cmd => cmd.CmdHour));
                 Assert.NotSame(tpl.Commands[0], tpl.Commands[2]);
 
+                TplRow[] unsorted = Rows(content);
                 TestSupport.ClickMenu(Rows(content)[0], "sortByTimeToolStripMenuItem");
                 Assert.Equal(new byte[] { 8, 20, 20 }, tpl.Commands.Select(cmd => cmd.CmdHour));
                 Assert.Equal(tpl.Commands, Rows(content).Select(row => row.Command));
+                Assert.All(unsorted, row => Assert.True(row.IsDisposed));
             });
         }
 
@@ -54,11 +57,21 @@ namespace Dalie64PlugIn.Tests
                 Tpl tpl = Dalie64Controller.Instance.Tpls[0];
                 TestSupport.ClickMenu(content, "addCommandToolStripMenuItem");
                 TplRow row = Rows(content).Single();
+                List<object> senders = new List<object>();
+                row.OnValueChanged += senders.Add;
                 ComboBox function = TestSupport.Find<ComboBox>(row, "cbFunc");
+                ComboBox fade = TestSupport.Find<ComboBox>(row, "cbFadeTime");
                 Assert.Equal(6, function.Items.Count);
                 Assert.Equal("Colour RGBW", function.Items[5]);
 
+                // The colour fade list has no 256 s (id 18): its first entry is shown and stored.
+                fade.SelectedIndex = 18;
+                function.SelectedIndex = 3;
+                Assert.Equal(0, fade.SelectedIndex);
+                Assert.Equal(ColourFadeIn.CFadeIn0, tpl.Commands.Single().CmdFadeTime.CFadeTime);
+                fade.SelectedIndex = 5;
                 function.SelectedIndex = 5;
+                Assert.Equal(5, fade.SelectedIndex);
                 TestSupport.Find<TextBox>(row, "txtVal1").Text = "10";
                 TestSupport.Find<TextBox>(row, "txtVal2").Text = "20";
                 TestSupport.Find<TextBox>(row, "txtVal3").Text = "30";
@@ -67,7 +80,7 @@ namespace Dalie64PlugIn.Tests
                 TestSupport.Find<NumericUpDown>(row, "udMinute").Value = 40;
                 TestSupport.Find<CheckBox>(row, "chkMonday").Checked = false;
                 TestSupport.Find<CheckBox>(row, "chkSunday").Checked = false;
-                TestSupport.Find<ComboBox>(row, "cbFadeTime").SelectedIndex = 3;
+                fade.SelectedIndex = 3;
 
                 TplCmd cmd = tpl.Commands.Single();
                 Assert.Equal(TplFunc.ColourRGBW, cmd.CmdFunc);
@@ -77,6 +90,7 @@ namespace Dalie64PlugIn.Tests
                 Assert.Equal(Weekdays.Tuesday | Weekdays.Wednesday | Weekdays.Thursday | Weekdays.Friday | Weekdays.Saturday, cmd.CmdWeekdays);
                 Assert.Equal(ColourFadeIn.CFadeIn3, cmd.CmdFadeTime.CFadeTime);
                 Assert.True(tpl.IsDirty);
+                Assert.All(senders, sender => Assert.Same(row, sender));
             });
         }
 
@@ -130,6 +144,14 @@ namespace Dalie64PlugIn.Tests
                 call("ImportTemplate", csvFile);
                 Assert.Equal(saved.Concat(saved), tpl.Commands.Select(cmd => cmd.ToXml(new System.Xml.XmlDocument()).OuterXml));
                 Assert.Equal(2, TestSupport.Find<Panel>(dialog, "TplContent").Controls.OfType<TplRow>().Count());
+
+                File.WriteAllText(xmlFile, "<Templates>");
+                using (ModalHandler messages = new ModalHandler())
+                {
+                    call("ImportAllTemplates", xmlFile);
+                    call("ImportTemplate", xmlFile + ".missing");
+                    Assert.Equal(new[] { "Template Import Error", "Template Import Error" }, messages.Titles);
+                }
             });
             File.Delete(xmlFile);
             File.Delete(csvFile);

@@ -115,13 +115,15 @@ namespace Dalie64PlugIn.Tests
         private readonly string _stateFile = Path.GetTempFileName();
         public readonly Gateway.GatewayServer Server;
         public readonly Device Device = TestSupport.LoadDevice();
+        public readonly ushort Port;
 
         public TestGateway(bool templates = true)
         {
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "state.xml"), _stateFile, true);
             Server = new Gateway.GatewayServer(_stateFile, templates, TextWriter.Null);
             TestSupport.Parameter(Device, "CurrentIP").Value = "127.0.0.1";
-            TestSupport.Parameter(Device, "CurrentPort").Value = Server.Start(0).ToString();
+            Port = (ushort)Server.Start(0);
+            TestSupport.Parameter(Device, "CurrentPort").Value = Port.ToString();
         }
 
         public void Dispose()

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
@@ -250,9 +251,8 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 			this.TplContent.SuspendLayout();
 
 			try {
-				foreach (Control ctl in this.TplContent.Controls) {
-					// Disposing a child control removes it from Controls, which changes the
-					// collection being enumerated.
+				foreach (Control ctl in this.TplContent.Controls.Cast<Control>().ToArray()) {
+					// Disposing a child control removes it from Controls, so a copy is enumerated.
 					ctl.Dispose();
 				}
 
@@ -617,7 +617,10 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 				if (dialog.ShowDialog() == DialogResult.OK && !String.IsNullOrEmpty(dialog.FileName)) {
 					if (bImportAll) {
 						this.ImportAllTemplates(dialog.FileName);
-						this.UpdateGridView();
+						// Assigned anew, so the grid, mode and members show the imported template.
+						Tpl selected = this._selectedTpl;
+						this._selectedTpl = null;
+						this.SelectedTpl = selected;
 					} else {
 						this.ImportTemplate(dialog.FileName);
 					}
@@ -709,28 +712,32 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 
 		private void ImportAllTemplates(string TheFileName) {
 			using (new WaitCursor()) {
-				XmlDocument doc = new XmlDocument();
-				// A null resolver stops Load from fetching external DTDs or entities referenced by
-				// the file.
-				doc.XmlResolver = null;
-				doc.Load(TheFileName);
+				try {
+					XmlDocument doc = new XmlDocument();
+					// A null resolver stops Load from fetching external DTDs or entities referenced by
+					// the file.
+					doc.XmlResolver = null;
+					doc.Load(TheFileName);
 
-				XmlElement root = doc.DocumentElement;
-				if (root == null || root.Name != Dalie64Controller.XML_NODE_TEMPLATES) {
-					return;
-				}
-
-				int index;
-				XmlAttribute attribute;
-				foreach (XmlElement gradientNode in root.ChildNodes) {
-					attribute = gradientNode.Attributes[ControllerItem.XML_ATT_INDEX];
-					// Entries with a missing, non-numeric or out-of-range index are skipped
-					// silently. Only templates named in the file are replaced, and the others are
-					// kept.
-					if (attribute != null && !String.IsNullOrEmpty(attribute.Value) && Int32.TryParse(attribute.Value, out index) && index >= 0 && index < Dalie64Controller.MAX_TEMPLATES) {
-
-						Dalie64Controller.Instance.Tpls[index].InitWithXml(gradientNode);
+					XmlElement root = doc.DocumentElement;
+					if (root == null || root.Name != Dalie64Controller.XML_NODE_TEMPLATES) {
+						return;
 					}
+
+					int index;
+					XmlAttribute attribute;
+					foreach (XmlElement gradientNode in root.ChildNodes) {
+						attribute = gradientNode.Attributes[ControllerItem.XML_ATT_INDEX];
+						// Entries with a missing, non-numeric or out-of-range index are skipped
+						// silently. Only templates named in the file are replaced, and the others are
+						// kept.
+						if (attribute != null && !String.IsNullOrEmpty(attribute.Value) && Int32.TryParse(attribute.Value, out index) && index >= 0 && index < Dalie64Controller.MAX_TEMPLATES) {
+
+							Dalie64Controller.Instance.Tpls[index].InitWithXml(gradientNode);
+						}
+					}
+				} catch (Exception) {
+					this.ShowMessageBox(Bratazo.LocalizedText.Get("MSGBOX_TITLE_TPLIMPORT_ERROR", "Template Import Error"), Bratazo.LocalizedText.Get("MSGBOX_TEXT_TPLIMPORT_ERROR", "Template import failed."));
 				}
 			}
 		}
@@ -742,24 +749,28 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 		private void ImportTemplate(string TheFileName) {
 			int totalTplCmds = Dalie64Controller.Instance.TplCmdCount;
 
-			using (TextReader reader = new StreamReader(new FileStream(TheFileName, FileMode.Open))) {
-				String line;
+			try {
+				using (TextReader reader = new StreamReader(new FileStream(TheFileName, FileMode.Open))) {
+					String line;
 
-				while ((line = reader.ReadLine()) != null) {
-					TplCmd cmd = this._selectedTpl.AddCsvCommand(line);
+					while ((line = reader.ReadLine()) != null) {
+						TplCmd cmd = this._selectedTpl.AddCsvCommand(line);
 
-					if (cmd != null) {
-						this.appendTplRow(cmd, this._selectedTpl.Commands.Count - 1);
-						// Import stops once the global action count reaches MAX_TPLCOMMANDS. The
-						// action that reaches the limit is kept.
-						if (++totalTplCmds >= Dalie64Controller.MAX_TPLCOMMANDS) {
-							this.ShowMessageBox(Bratazo.LocalizedText.Get("MSGBOX_TITLE_WARNING", "Warning"), String.Format(Bratazo.LocalizedText.Get("MSGBOX_TEXT_TPLCMDEXCEED", "The total number of colour control actions exceed the limit of 300.")));
-							break;
+						if (cmd != null) {
+							this.appendTplRow(cmd, this._selectedTpl.Commands.Count - 1);
+							// Import stops once the global action count reaches MAX_TPLCOMMANDS. The
+							// action that reaches the limit is kept.
+							if (++totalTplCmds >= Dalie64Controller.MAX_TPLCOMMANDS) {
+								this.ShowMessageBox(Bratazo.LocalizedText.Get("MSGBOX_TITLE_WARNING", "Warning"), String.Format(Bratazo.LocalizedText.Get("MSGBOX_TEXT_TPLCMDEXCEED", "The total number of colour control actions exceed the limit of 300.")));
+								break;
+							}
 						}
 					}
-				}
 
-				reader.Close();
+					reader.Close();
+				}
+			} catch (Exception) {
+				this.ShowMessageBox(Bratazo.LocalizedText.Get("MSGBOX_TITLE_TPLIMPORT_ERROR", "Template Import Error"), Bratazo.LocalizedText.Get("MSGBOX_TEXT_TPLIMPORT_ERROR", "Template import failed."));
 			}
 		}
 

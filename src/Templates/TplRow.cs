@@ -446,19 +446,22 @@ namespace BRATAZO.Dalie64PlugIn.Templates
                     valEditor.setValueType(_DataItem.CmdValue.ValType);
                 }
 
-                // Switching function rebuilds the fade list to match its kind, but the stored fade
-                // time is not rewritten here.
+                // Switching function rebuilds the fade list to match its kind. It shows the stored
+                // fade time where the list has it, else its first entry, which is then stored.
                 cbFadeTime.Visible = ((_DataItem.CmdFunc != TplFunc.SetMinValue) && (_DataItem.CmdFunc != TplFunc.SetMaxValue));
                 if (cbFadeTime.Visible)
                 {
                     if (cFunc_new)
                     {
                         setVFadeInValues();
+                        cbFadeTime.SelectedIndex = Math.Max(0, Utils.VEnum2Index(_DataItem.CmdFadeTime.VFadeTime));
                     }
                     else
                     {
                         setCFadeInValues();
+                        cbFadeTime.SelectedIndex = Math.Max(0, Utils.CEnum2Index(_DataItem.CmdFadeTime.CFadeTime));
                     }
+                    cbFadeTime_SelectedIndexChanged(cbFadeTime, EventArgs.Empty);
                 }
                 cbFunc.SelectionLength = 0;
 
@@ -534,7 +537,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
         {
             if (OnValueChanged != null)
             {
-                OnValueChanged(sender);
+                OnValueChanged(this);
             }
         }
 

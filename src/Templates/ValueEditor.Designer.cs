@@ -82,7 +82,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
             this.txtVal3.MaxLength = 3;
             this.txtVal3.Name = "txtVal3";
             this.txtVal3.Size = new System.Drawing.Size(36, 20);
-            this.txtVal3.TabIndex = 4;
+            this.txtVal3.TabIndex = 2;
             this.txtVal3.TextChanged += new System.EventHandler(this.ValEditor_TextChanged);
             // 
             // txtVal2
