@@ -27,12 +27,12 @@ namespace ZALLANEX.DALIgatewayIP
 		{
 			// Thread, application and input cultures all follow the running ETS language, and
 			// localized texts use its two-letter code.
-			CultureInfo ai = new CultureInfo((int)Ets3Helper.CurrentRunningEts3Language);
-			Thread.CurrentThread.CurrentUICulture = ai;
-			Thread.CurrentThread.CurrentCulture = ai;
-			Application.CurrentCulture = ai;
-			InputLanguage.CurrentInputLanguage = InputLanguage.FromCulture(ai);
-			Bratazo.LocalizedText.LanguageId = ai.TwoLetterISOLanguageName;
+			CultureInfo culture = new CultureInfo(Ets3Helper.CurrentRunningEts3Language);
+			Thread.CurrentThread.CurrentUICulture = culture;
+			Thread.CurrentThread.CurrentCulture = culture;
+			Application.CurrentCulture = culture;
+			InputLanguage.CurrentInputLanguage = InputLanguage.FromCulture(culture);
+			Bratazo.LocalizedText.LanguageId = culture.TwoLetterISOLanguageName;
 		}
 
 		#region IDeviceParameterDialog Members
@@ -75,8 +75,6 @@ namespace ZALLANEX.DALIgatewayIP
 				{
 					throw new InvalidOperationException("SetObjects() has not been called! This must be done by ETS 3 previous to this call");
 				}
-
-				CultureInfo culture = new CultureInfo((int)Ets3Helper.CurrentRunningEts3Language);
 
 				// Static, so association handlers on other instances can tell that the parameter
 				// dialog is open.
