@@ -223,17 +223,17 @@ namespace BRATAZO.Dalie64PlugIn
         public int TplCmdCount
         {
             get {
-                int cNew = 0;
+                int count = 0;
                 // Counts only templates already loaded and never creates them, so it returns 0
                 // before the first access to Tpls.
                 if (_tplList != null)
                 {
                     foreach (Templates.Tpl tpl in _tplList)
                     {
-                        cNew += tpl.Commands.Count;
+                        count += tpl.Commands.Count;
                     }
                 }
-                return cNew;
+                return count;
             }
         }
 
@@ -255,7 +255,7 @@ namespace BRATAZO.Dalie64PlugIn
                         if (!string.IsNullOrEmpty(s))
                         {
                             IPAddress ip;
-                            System.Net.IPAddress.TryParse((string)p.DeviceParameter.Value, out ip);
+                            System.Net.IPAddress.TryParse(s, out ip);
                             _ip = ip;
                         }
                     }
@@ -1173,24 +1173,24 @@ namespace BRATAZO.Dalie64PlugIn
                 // ETS and property records are both 8 bytes per ECG, so one offset serves both.
                 // Multi-byte fields are most significant byte first. Example: lifetime bytes 00 00
                 // 01 2C give 300.
-                int etsIndex = (i) * 8;
+                int etsIndex = i * 8;
                 //***
-                ecg.LampLifeTime = ((int)bytesEVG_ETS[etsIndex + 3] << 24)
-                                    | ((int)bytesEVG_ETS[etsIndex + 4] << 16)
-                                    | ((int)bytesEVG_ETS[etsIndex + 5] << 8)
-                                    | ((int)bytesEVG_ETS[etsIndex + 6]);
+                ecg.LampLifeTime = (bytesEVG_ETS[etsIndex + 3] << 24)
+                                    | (bytesEVG_ETS[etsIndex + 4] << 16)
+                                    | (bytesEVG_ETS[etsIndex + 5] << 8)
+                                    | bytesEVG_ETS[etsIndex + 6];
                 // MaxBurnin is byte 7. Write also fills bytes 0 to 2 of the ETS record, but they
                 // are not read back here.
                 ecg.MaxBurnin = bytesEVG_ETS[etsIndex + 7];
                 //***
-                ecg.Address = ((int)bytesEVG_Prop[etsIndex] << 16)
-                              | ((int)bytesEVG_Prop[etsIndex + 1] << 8)
-                              | ((int)bytesEVG_Prop[etsIndex + 2]);
+                ecg.Address = (bytesEVG_Prop[etsIndex] << 16)
+                              | (bytesEVG_Prop[etsIndex + 1] << 8)
+                              | bytesEVG_Prop[etsIndex + 2];
                 ecg.MinValue = bytesEVG_Prop[etsIndex + 3];
-                ecg.CurrentRunHour = ((int)bytesEVG_Prop[etsIndex + 4] << 24)
-                                      | ((int)bytesEVG_Prop[etsIndex + 5] << 16)
-                                      | ((int)bytesEVG_Prop[etsIndex + 6] << 8)
-                                      | ((int)bytesEVG_Prop[etsIndex + 7]);
+                ecg.CurrentRunHour = (bytesEVG_Prop[etsIndex + 4] << 24)
+                                      | (bytesEVG_Prop[etsIndex + 5] << 16)
+                                      | (bytesEVG_Prop[etsIndex + 6] << 8)
+                                      | bytesEVG_Prop[etsIndex + 7];
 
                 // DALI V2 - TPL Filling!
                 //
@@ -1204,13 +1204,13 @@ namespace BRATAZO.Dalie64PlugIn
                         //es gilt: Kelvin = 1.000.000 / MinColourT
                         short b = (short)((bytesTestResult[i * 10 + 1] << 8) | bytesTestResult[i * 10 + 0]);
                         if (b > 0)
-                            ecg.MinColorT = (int)Math.Round(1.0e+6 / (double)b);
+                            ecg.MinColorT = (int)Math.Round(1.0e+6 / b);
                         else
                             ecg.MinColorT = 1;
 
                         b = (short)((bytesTestResult[i * 10 + 3] << 8) | bytesTestResult[i * 10 + 2]);
                         if (b > 0)
-                            ecg.MaxColorT = (int)Math.Round(1.0e+6 / (double)b);
+                            ecg.MaxColorT = (int)Math.Round(1.0e+6 / b);
                         else
                             ecg.MaxColorT = 1;
                     }
@@ -1346,7 +1346,7 @@ namespace BRATAZO.Dalie64PlugIn
                     }
                     // The device stores 0 to 255 and the model keeps percent. Example: 128 * 100 /
                     // 255 = 50.2, rounded to 50.
-                    step.ItemValueValue = (byte)Math.Round((bytesEFX_Step[i * 4 + 2] * 100.0f / 255.0f));
+                    step.ItemValueValue = (byte)Math.Round(bytesEFX_Step[i * 4 + 2] * 100.0f / 255.0f);
                     // The time byte counts tens, so 25 becomes enum value 250. WriteEffects
                     // divides by 10 and truncates, so a value that is not a multiple of ten is
                     // rounded down on the next write.
@@ -1367,7 +1367,7 @@ namespace BRATAZO.Dalie64PlugIn
                 }
 
                 //immer neu (frische Werte)
-                _tplList = new List<Templates.Tpl>((int)Dalie64Controller.MAX_TEMPLATES);
+                _tplList = new List<Templates.Tpl>(Dalie64Controller.MAX_TEMPLATES);
                 for (int i = 0; i < Dalie64Controller.MAX_TEMPLATES; i++)
                 {
                     _tplList.Add(new Templates.Tpl(i));
@@ -1397,20 +1397,20 @@ namespace BRATAZO.Dalie64PlugIn
                     _tplList[ChannelOrTplIndex].Commands.Add(tplCmd);
 
                     //TplMode 
-                    Templates.TplMode TplMode = Templates.TplMode.Disabled;
+                    Templates.TplMode mode = Templates.TplMode.Disabled;
                     try
                     {
-                        TplMode = (Templates.TplMode)(bytesColourC_Event[i + 9]);
+                        mode = (Templates.TplMode)(bytesColourC_Event[i + 9]);
                     }
                     catch
                     {
-                        TplMode = Templates.TplMode.Disabled;
+                        mode = Templates.TplMode.Disabled;
                     }
                     // A template takes the first mode other than Disabled found among its records.
                     // Later records cannot change it.
-                    if (this._tplList[ChannelOrTplIndex].Mode != TplMode)
+                    if (this._tplList[ChannelOrTplIndex].Mode != mode)
                         if (this._tplList[ChannelOrTplIndex].Mode == Templates.TplMode.Disabled)
-                            this._tplList[ChannelOrTplIndex].Mode = TplMode; //nur bei Unterschied!
+                            this._tplList[ChannelOrTplIndex].Mode = mode; //nur bei Unterschied!
                 }
                 //Array der Template-Zugehörigkeit zu den bis zu 64 EVG 8 Byte pro Template
                 for (int i = 0; i < Dalie64Controller.MAX_TEMPLATES; i++)
@@ -1520,7 +1520,7 @@ namespace BRATAZO.Dalie64PlugIn
                     if (evg.MinColorT > 0)
                     {
                         //Kelvin = 1.000.000 / MinColourT
-                        bValue = (UInt16)Math.Round((double)1.0e+6 / (double)evg.MinColorT);
+                        bValue = (UInt16)Math.Round(1.0e+6 / evg.MinColorT);
                     }
                     else
                     {
@@ -1533,7 +1533,7 @@ namespace BRATAZO.Dalie64PlugIn
                     if (evg.MaxColorT > 0)
                     {
                         //Kelvin = 1.000.000 / MaxColourT
-                        bValue = (UInt16)Math.Round((double)1.0e+6 / (double)evg.MaxColorT);
+                        bValue = (UInt16)Math.Round(1.0e+6 / evg.MaxColorT);
                     }
                     else
                     {
@@ -1768,7 +1768,7 @@ namespace BRATAZO.Dalie64PlugIn
                         {
                             // The item byte is built the way ReadAll decodes it: index in the low
                             // six bits, with bit 6 set for anything that is not a Group.
-                            bytesEFX_Step[efxStepIndex + 1] = (byte)((byte)step.Item.Index & 0x3F | (step.Item is Group ? 0x00 : 0x40));
+                            bytesEFX_Step[efxStepIndex + 1] = (byte)(step.Item.Index & 0x3F | (step.Item is Group ? 0x00 : 0x40));
                         }
                         // Value
                         bytesEFX_Step[efxStepIndex + 2] = step.Value;
@@ -1862,7 +1862,7 @@ namespace BRATAZO.Dalie64PlugIn
             // records of 10 bytes. Example: 12 commands give count 300, a 3010-byte buffer and 120
             // filled bytes. The rest stays zero, and ReadAll stops at the first record whose
             // function byte is 0.
-            int count = Math.Max((int)Dalie64Controller.MAX_TPLCOMMANDS, allTplCmds.Count);
+            int count = Math.Max(Dalie64Controller.MAX_TPLCOMMANDS, allTplCmds.Count);
             byte[] bytesTplCmds = new byte[(count + 1) * 10]; //Das Dalie-Gerät hat das so geradezu vorausschauend vorgesehen!
             //einmal dann sortieren, falls Einträge vorhanden!
             if (count > 0)
@@ -1906,7 +1906,7 @@ namespace BRATAZO.Dalie64PlugIn
             //Wir legen einen Leersatz rein, um die weiteren Daten nicht zu stören! - full 64 always => works
             if (count < Dalie64Controller.MAX_TPLCOMMANDS)
             {
-                if (cBytesWritten <= bytesTplCmds.Length - (10))
+                if (cBytesWritten <= bytesTplCmds.Length - 10)
                 {
                     count += 1;
                     for (int i = 0; i < 10; i++)
@@ -1940,7 +1940,7 @@ namespace BRATAZO.Dalie64PlugIn
             //Handling Temppates-Mode auf den Ganzte bzw. individuellen EFX schreiben!
             if (WithEfxMode)
             {
-                byte[] bytesEFX_Mode = new byte[(int)MAX_EFXCOUNT];
+                byte[] bytesEFX_Mode = new byte[MAX_EFXCOUNT];
                 for (int i = 0; i < MAX_EFXCOUNT; i++)
                 {
                     Effect efx = this.Efx[i];
