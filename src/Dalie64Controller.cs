@@ -1275,11 +1275,11 @@ namespace BRATAZO.Dalie64PlugIn
                     if (j < 8 && (bytesScene_Assign[i * 10] & (1 << j)) != 0)
                     {
                         // Group values are 16 bytes per scene, indexed by group number.
-                        grpValue = bytesScene_GroupValue[i * 16 + j];
+                        grpValue = bytesScene_GroupValue[i * Dalie64Controller.MAX_GROUPCOUNT + j];
                     }
                     else if (j >= 8 && (bytesScene_Assign[i * 10 + 1] & (1 << (j - 8))) != 0)
                     {
-                        grpValue = bytesScene_GroupValue[i * 16 + j];
+                        grpValue = bytesScene_GroupValue[i * Dalie64Controller.MAX_GROUPCOUNT + j];
                     }
                     if (grpValue >= 0)
                     {
@@ -1300,7 +1300,7 @@ namespace BRATAZO.Dalie64PlugIn
                     int etsBit = j % 8;
                     if ((bytesScene_Assign[etsIndex] & (1 << etsBit)) != 0)
                     {
-                        etsVal = bytesScene_EVGValue[i * 64 + j];
+                        etsVal = bytesScene_EVGValue[i * Dalie64Controller.MAX_ECGCOUNT + j];
                     }
                     if (etsVal >= 0)
                     {
@@ -1380,7 +1380,7 @@ namespace BRATAZO.Dalie64PlugIn
                     byte FunctionCall = bytesColourC_Event[i + 1];
 
                     //nichts gesetzt = Dann sind wir fertig, da nicht sortiert!
-                    if (ChannelOrTplIndex >= Dalie64Controller.MAX_TEMPLATES || FunctionCall == 0 || FunctionCall > 6)
+                    if (ChannelOrTplIndex >= Dalie64Controller.MAX_TEMPLATES || FunctionCall == 0 || FunctionCall > (byte)Templates.TplFunc.ColourRGBW)
                         break;
 
                     Templates.TplCmd tplCmd = new Templates.TplCmd(ChannelOrTplIndex, (Templates.TplFunc)FunctionCall);
@@ -1657,14 +1657,14 @@ namespace BRATAZO.Dalie64PlugIn
                     {
                         // ItemIndex must be 0 to 63 for ECGs and 0 to 15 for groups. Otherwise the
                         // bytes land in another scene's slots or past the array.
-                        bytesScene_EVGValue[i * 64 + item.ItemIndex] = item.Value;
+                        bytesScene_EVGValue[i * Dalie64Controller.MAX_ECGCOUNT + item.ItemIndex] = item.Value;
                         int etsIndex = item.ItemIndex / 8 + 2;
                         int etsBit = (item.ItemIndex % 8);
                         bytesScene_Assign[(i * 10) + etsIndex] |= (byte)(1 << etsBit);
                     }
                     else if (item.ItemType == typeof(Group))
                     {
-                        bytesScene_GroupValue[i * 16 + item.ItemIndex] = item.Value;
+                        bytesScene_GroupValue[i * Dalie64Controller.MAX_GROUPCOUNT + item.ItemIndex] = item.Value;
                         if (item.ItemIndex < 8)
                             bytesScene_Assign[i * 10] |= (byte)(1 << item.ItemIndex);
                         else

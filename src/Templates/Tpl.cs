@@ -68,7 +68,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
             byte[] bytes = new byte[10];
             foreach (ControllerItem member in _members)
             {
-                int bit = member is Group ? member.Index : 16 + member.Index;
+                int bit = member is Group ? member.Index : Dalie64Controller.MAX_GROUPCOUNT + member.Index;
                 bytes[bit / 8] |= (byte)(1 << (bit % 8));
             }
             return bytes;
