@@ -118,7 +118,7 @@ namespace BRATAZO.Dalie64PlugIn
             if (((object)a != null) && ((object)b != null))
             {
                 return (a.Index == b.Index )
-                    && ((a).GroupIndex == b.GroupIndex);
+                    && (a.GroupIndex == b.GroupIndex);
             }
             else
                 return false;

@@ -134,7 +134,7 @@ namespace BRATAZO.Dalie64PlugIn
            {
                if (IsColorLed)
                {
-                   return (ColorTypeFlags)((int)(ExtendedType & 0xF0));
+                   return (ColorTypeFlags)(ExtendedType & 0xF0);
                }
                else
                {
