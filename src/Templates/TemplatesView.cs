@@ -210,7 +210,6 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 				TreeNode rootNode = new TreeNode(Bratazo.LocalizedText.Get("HEADER_DALI", "DALI"));
 				this.treeViewTpl.Nodes.Add(rootNode);
 
-				int index = 1;
 				TreeNode subNode;
 
 				foreach(Tpl tpl in Dalie64Controller.Instance.Tpls) {
@@ -219,7 +218,6 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 					rootNode.Nodes.Add(subNode);
 
 					this._isDirty |= tpl.IsDirty;
-					index++;
 				}
 
 				rootNode.Expand();
@@ -726,14 +724,14 @@ namespace BRATAZO.Dalie64PlugIn.Templates {
 
 					int index;
 					XmlAttribute attribute;
-					foreach (XmlElement gradientNode in root.ChildNodes) {
-						attribute = gradientNode.Attributes[ControllerItem.XML_ATT_INDEX];
+					foreach (XmlElement tplElement in root.ChildNodes) {
+						attribute = tplElement.Attributes[ControllerItem.XML_ATT_INDEX];
 						// Entries with a missing, non-numeric or out-of-range index are skipped
 						// silently. Only templates named in the file are replaced, and the others are
 						// kept.
 						if (attribute != null && !String.IsNullOrEmpty(attribute.Value) && Int32.TryParse(attribute.Value, out index) && index >= 0 && index < Dalie64Controller.MAX_TEMPLATES) {
 
-							Dalie64Controller.Instance.Tpls[index].InitWithXml(gradientNode);
+							Dalie64Controller.Instance.Tpls[index].InitWithXml(tplElement);
 						}
 					}
 				} catch (Exception) {

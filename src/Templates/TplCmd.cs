@@ -253,8 +253,8 @@ namespace BRATAZO.Dalie64PlugIn.Templates
         {
             // Only the low seven bits are used. Bit 0x40 becomes the first character and bit 0x01
             // the last, e.g. 0x44 gives "1000100".
-            byte Sunday = ( byte )( ( byte )DaysOfWeek & 0x7F );
-            return System.Convert.ToString( Sunday, 2 ).PadLeft( 7, '0' ); 
+            byte days = ( byte )( ( byte )DaysOfWeek & 0x7F );
+            return System.Convert.ToString( days, 2 ).PadLeft( 7, '0' ); 
         }
 
         /// <summary>

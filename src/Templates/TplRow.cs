@@ -377,9 +377,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
 
         public TplRow Clone(int NewIndex)
         {
-            TplRow Result = new TplRow(_DataItem.Clone(), NewIndex);
-
-            return (Result);
+            return new TplRow(_DataItem.Clone(), NewIndex);
         }
 
         #region Event Handling 
@@ -435,13 +433,13 @@ namespace BRATAZO.Dalie64PlugIn.Templates
             {
                 // Functions below FadeInRed use the value fade list; FadeInRed and above use the
                 // colour fade list.
-                bool cFunc = (_DataItem.CmdFunc < TplFunc.FadeInRed);
+                bool wasValueFunc = (_DataItem.CmdFunc < TplFunc.FadeInRed);
                 _DataItem.CmdFunc = (TplFunc)(cbFunc.SelectedIndex + 1);
-                bool cFunc_new = (_DataItem.CmdFunc < TplFunc.FadeInRed);
+                bool isValueFunc = (_DataItem.CmdFunc < TplFunc.FadeInRed);
 
                 // The editor's value type is reset when the function crosses the FadeInRed
                 // boundary, and on every change to a colour function.
-                if ((cFunc != cFunc_new) || (_DataItem.CmdFunc >= TplFunc.FadeInRed))
+                if ((wasValueFunc != isValueFunc) || (_DataItem.CmdFunc >= TplFunc.FadeInRed))
                 {
                     valEditor.setValueType(_DataItem.CmdValue.ValType);
                 }
@@ -451,7 +449,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
                 cbFadeTime.Visible = ((_DataItem.CmdFunc != TplFunc.SetMinValue) && (_DataItem.CmdFunc != TplFunc.SetMaxValue));
                 if (cbFadeTime.Visible)
                 {
-                    if (cFunc_new)
+                    if (isValueFunc)
                     {
                         setVFadeInValues();
                         cbFadeTime.SelectedIndex = Math.Max(0, Utils.VEnum2Index(_DataItem.CmdFadeTime.VFadeTime));

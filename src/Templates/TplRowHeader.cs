@@ -104,7 +104,7 @@ namespace BRATAZO.Dalie64PlugIn.Templates
             {
                 tblLayoutPanel.ColumnCount += 1;
                 tblLayoutPanel.ColumnStyles.Add( 
-                    new ColumnStyle( SizeType.Absolute,( float )TheOffset ) );
+                    new ColumnStyle( SizeType.Absolute, TheOffset ) );
             }
             else if( TheOffset < 0 )
             {
