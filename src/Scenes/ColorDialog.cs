@@ -70,7 +70,7 @@ namespace BRATAZO.Dalie64PlugIn.Scenes
 				{
 					flags = ECG.ColorTypeFlags.XY | ECG.ColorTypeFlags.TC | ECG.ColorTypeFlags.RGBW;
 				}
-				dialog.cboxColorFunc.DataSource = (BRATAZO.Dalie64PlugIn.Templates.EnumHelper.ToColorFuncList(flags));
+				dialog.cboxColorFunc.DataSource = EnumHelper.ToColorFuncList(flags);
 				dialog.cboxColorFunc.DisplayMember = "Value";
 				dialog.cboxColorFunc.ValueMember = "Key";
 				// With a single entry there is nothing to choose, so the box is disabled.
@@ -134,8 +134,8 @@ namespace BRATAZO.Dalie64PlugIn.Scenes
 									Thread.Sleep(1200);
 
 									// store scene
-									recallSceneCommand = new byte[] { 6, (byte)TheSceneIndex, 0x00 };
-									conn.WriteProperty(DeviceConnection.PropertyType.PropertyTypeCommand, recallSceneCommand, 1);
+									byte[] storeSceneCommand = new byte[] { 6, (byte)TheSceneIndex, 0x00 };
+									conn.WriteProperty(DeviceConnection.PropertyType.PropertyTypeCommand, storeSceneCommand, 1);
 
 								}
 								else
