@@ -1346,7 +1346,7 @@ namespace BRATAZO.Dalie64PlugIn
                     }
                     // The device stores 0 to 255 and the model keeps percent. Example: 128 * 100 /
                     // 255 = 50.2, rounded to 50.
-                    step.ItemValueValue = (byte)Math.Round(bytesEFX_Step[i * 4 + 2] * 100.0f / 255.0f);
+                    step.ValuePercent = (byte)Math.Round(bytesEFX_Step[i * 4 + 2] * 100.0f / 255.0f);
                     // The time byte counts tens, so 25 becomes enum value 250. WriteEffects
                     // divides by 10 and truncates, so a value that is not a multiple of ten is
                     // rounded down on the next write.

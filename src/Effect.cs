@@ -65,14 +65,14 @@ namespace BRATAZO.Dalie64PlugIn
         /// <summary>
         /// Level in percent (0..100).
         /// </summary>
-        public byte ItemValueValue { get; set; }
+        public byte ValuePercent { get; set; }
 
         /// <summary>
         /// Level as the device counts it (0..255).
         /// </summary>
         public byte Value
         {
-            get { return (byte)Math.Round(ItemValueValue * 255.0f / 100.0f); }
+            get { return (byte)Math.Round(ValuePercent * 255.0f / 100.0f); }
         }
 
         public TimeSpanEnum TimeSpan { get; set; }
@@ -81,7 +81,7 @@ namespace BRATAZO.Dalie64PlugIn
         {
             XmlElement element = doc.CreateElement(GetType().Name);
             ItemToXml(element);
-            element.SetAttribute("value", ItemValueValue.ToString());
+            element.SetAttribute("value", ValuePercent.ToString());
             element.SetAttribute("time", ((int)TimeSpan).ToString());
             return element;
         }
@@ -91,7 +91,7 @@ namespace BRATAZO.Dalie64PlugIn
             ItemFromXml(element);
             byte value;
             byte.TryParse(element.GetAttribute("value"), out value);
-            ItemValueValue = value;
+            ValuePercent = value;
             int time;
             int.TryParse(element.GetAttribute("time"), out time);
             TimeSpan = (TimeSpanEnum)time;

@@ -28,7 +28,7 @@ namespace Dalie64PlugIn.Tests
                 c.Scenes[1].Items.Add(new SceneItem { Item = group, Value = 200 });
                 c.Scenes[1].Items.Add(new SceneItem { Item = ecg, Value = 100 });
                 c.Efx[0].Mode = 3;
-                c.Efx[0].Steps.Add(new EffectStep { Item = group, ItemValueValue = 50, TimeSpan = (TimeSpanEnum)250 });
+                c.Efx[0].Steps.Add(new EffectStep { Item = group, ValuePercent = 50, TimeSpan = (TimeSpanEnum)250 });
                 c.Efx[0].Steps.Add(new EffectStep { Item = new EffectDelay() });
                 c.Tpls[0].Mode = TplMode.Controlled;
                 c.Tpls[0].Members.Add(group);
@@ -53,7 +53,7 @@ namespace Dalie64PlugIn.Tests
                 Effect effect = c.Efx[0];
                 Assert.Equal(3, effect.Mode);
                 Assert.Same(c.Groups[2], effect.Steps[0].Item);
-                Assert.Equal(50, effect.Steps[0].ItemValueValue);
+                Assert.Equal(50, effect.Steps[0].ValuePercent);
                 Assert.Equal((TimeSpanEnum)250, effect.Steps[0].TimeSpan);
                 Assert.IsType<EffectDelay>(effect.Steps[1].Item);
                 Tpl tpl = c.Tpls[0];
