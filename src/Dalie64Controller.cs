@@ -1161,7 +1161,6 @@ namespace BRATAZO.Dalie64PlugIn
                 // and copy its group. For larger bytes the entry keeps the GroupIndex it had.
                 if (devEVG.GroupIndex <= Dalie64Controller.MAX_GROUPCOUNT)
                 {
-                    etsEVG = ECGs[devEVG.Index];
                     etsEVG.DeviceECG = devEVG;
                     etsEVG.GroupIndex = devEVG.GroupIndex;
                 }
@@ -1893,7 +1892,7 @@ namespace BRATAZO.Dalie64PlugIn
                     // Hour and minute share one byte: the hour is shifted left by three and the
                     // minutes, counted in tens, fill the low bits. Example: 18:40 gives 18 << 3 =
                     // 144, plus 4, so 148 (0x94). 18:45 is stored the same as 18:40.
-                    bytesTplCmds[cBytesWritten + 7] = (byte)((tplCmd.CmdHour << 3) | (byte)(tplCmd.CmdMinute / 10));
+                    bytesTplCmds[cBytesWritten + 7] = (byte)((tplCmd.CmdHour << 3) | (tplCmd.CmdMinute / 10));
                     bytesTplCmds[cBytesWritten + 8] = (byte)(tplCmd.CmdWeekdays);
                     //Hat den Vorteil, dass es ausgewertet wird.
                     bytesTplCmds[cBytesWritten + 9] = (byte)_tplList[tplCmd.TplIndex].Mode;

@@ -103,14 +103,14 @@ namespace BRATAZO.Dalie64PlugIn.Scenes
 									// set level
 									if(isGroup)
 									{
-										// Index and Value are cast unchecked to byte, so values
-										// above 255 keep only their low byte.
-										byte[] setLevelGrpCommand = new byte[] { 8, (byte)TheItem.Item.Index, (byte)TheItem.Value };
+										// The index is cast unchecked to byte, so an index above
+										// 255 keeps only its low byte.
+										byte[] setLevelGrpCommand = new byte[] { 8, (byte)TheItem.Item.Index, TheItem.Value };
 										conn.WriteProperty(DeviceConnection.PropertyType.PropertyTypeCommand, setLevelGrpCommand, 1);
 									}
 									else
 									{
-										byte[] setLevelDevCommand = new byte[] { 11, (byte)TheItem.Item.Index, (byte)TheItem.Value };
+										byte[] setLevelDevCommand = new byte[] { 11, (byte)TheItem.Item.Index, TheItem.Value };
 										conn.WriteProperty(DeviceConnection.PropertyType.PropertyTypeCommand, setLevelDevCommand, 1);
 									}
 
